@@ -1004,7 +1004,7 @@ namespace USBTransfer
 				if (connect()) { // Try to establish an initial synchronization.
 					byte[] bitstreamContent=selectBitstream(bsVariant);
 					if (bitstreamContent!=null) {
-						// Bitstreams are written with swap=true, which selects SWAP_OP instead of
+						// Bitstreams are written with swap=true, which selects WRITE_SWAP_OP instead of
 						// WRITE_OP.
 						if (UPLOAD(bitstreamContent,bitstreamContent.Length,selectBitstreamSA(bsVariant),true)) {
 							MessageBox.Show("Bitstream upload complete.","Information");
@@ -1399,7 +1399,7 @@ namespace USBTransfer
 		#region Conveninent multi-byte Read/Write operation wrappers.
 		public bool WRITE(uint realSA,uint realEA,byte[] data, bool swap) 
 			{
-			requestOperation(swap ? MSG.SWAP_OP : MSG.WRITE_OP,realSA,realEA);
+			requestOperation(swap ? MSG.WRITE_SWAP_OP : MSG.WRITE_OP,realSA,realEA);
 			if (!receivePreConfirmation()) return false;
 			SEND_BYTES(data,data.Length);
 			return receivePostConfirmation();
