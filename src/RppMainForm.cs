@@ -553,7 +553,7 @@ namespace USBTransfer
 						{ 
 						// PB_id now comes from the file just loaded, so the target path depends on
 						// that file's contents.
-						if (openFileDialog1.FileName != PBIdToPBSFilePath(PB_id)) 
+						if (Path.GetFullPath(openFileDialog1.FileName) != Path.GetFullPath(PBIdToPBSFilePath(PB_id))) 
 							{ // The PBS file is not installed yet.
 							PBINSTALLED=true;
 							}
@@ -1647,7 +1647,11 @@ namespace USBTransfer
 			{
 			try {
 				System.Diagnostics.Process userManualProcess= new System.Diagnostics.Process();
-				userManualProcess.StartInfo.FileName=userManualPath;
+				// Mono's shell execute does not hand a document to the desktop's opener, so on Unix
+				// xdg-open is started with the path.
+				bool unix=Environment.OSVersion.Platform==PlatformID.Unix;
+				userManualProcess.StartInfo.FileName=unix ? "xdg-open" : userManualPath;
+				if (unix) userManualProcess.StartInfo.Arguments="\""+userManualPath+"\"";
 				userManualProcess.Start();
 			} catch (Exception) {
 				MessageBox.Show("Unable to open "+userManualPath+".","Error");
