@@ -23,7 +23,7 @@ namespace USBTransfer.Tests {
 		}
 
 		/// <summary>The program's main window, made as Main makes it.</summary>
-		public static RppMainForm Main() {
+		public static RppMainForm Start() {
 			RppMainForm main = new RppMainForm();
 			started.Add(main);
 			return main;
@@ -67,9 +67,9 @@ namespace USBTransfer.Tests {
 		}
 
 		void tick(object sender, EventArgs e) {
-			handled.RemoveWhere(form => !form.Visible);
 			foreach (Form form in new ArrayList(Application.OpenForms)) {
 				if (!form.Modal || !form.Visible || !handled.Add(form)) continue;
+				form.VisibleChanged += (s, a) => handled.Remove(form); // a dialog shown again is answered again
 				if (form.GetType().Name == "MessageBoxForm") Messages.Add((string)Field(form, "msgbox_text"));
 				Action<Form> answer = answers.Count > 0 ? answers.Dequeue() : Answer(DialogResult.Cancel);
 				form.BeginInvoke((Action)(() => answer(form)));

@@ -15,7 +15,7 @@ namespace USBTransfer.Tests {
 		public void Job01_StartLoadsBoardOneWithoutMessage() {
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs()) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Assert.Equal("Prototyping Board Manager", main.Text);
 					Assert.Equal(new[] { "Board", "Bitstreams", "Data", "Tools", "Help" }, main.Menu.MenuItems.Cast<MenuItem>().Select(m => m.Text));
 					Assert.Equal("Click here to &upload an user bitstream", ((Label)Field(main, "dragNDropL")).Text);
@@ -33,7 +33,7 @@ namespace USBTransfer.Tests {
 		public void Job02_PropertiesShowsSpecsAndSectorTable() {
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.Yes), Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Menu(main, "menuProperties");
 					Assert.Equal(2, dialogs.Messages.Count);
 					Assert.Contains("Prototyping board name: Spartan-3 prototyping board", dialogs.Messages[0]);
@@ -57,7 +57,7 @@ namespace USBTransfer.Tests {
 			try {
 				Ui.Run(() => {
 					using (Dialogs dialogs = new Dialogs(Answer(DialogResult.OK), Pick(installed), Answer(DialogResult.OK), Pick(external), Answer(DialogResult.No))) {
-						RppMainForm main = Ui.Main();
+						RppMainForm main = Ui.Start();
 						Menu(main, "menuInstall");
 						Assert.Contains("already installed", dialogs.Messages[1]);
 						Assert.Contains("\"Second board\" successfully installed.", dialogs.Messages[2]);
@@ -76,7 +76,7 @@ namespace USBTransfer.Tests {
 			string file = Board.BitFile("user.bit", bitstream);
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Pick(file), Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Call(main, "dragNDropL_Click", main, EventArgs.Empty);
 					Assert.Equal(new[] { "Bitstream upload complete." }, dialogs.Messages);
 					Assert.Equal(bitstream, Board.Read(main, 0x40000, bitstream.Length));
@@ -98,7 +98,7 @@ namespace USBTransfer.Tests {
 			};
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(dialog, Pick(file), Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Menu(main, "menuUploadAlternativeBitstreams");
 					Assert.Equal("c0000", start);
 					Assert.Equal("fffff", end);
@@ -114,7 +114,7 @@ namespace USBTransfer.Tests {
 			string file = Board.BitFile("default.bit", bitstream);
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.Yes), Pick(file), Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Menu(main, "menuUploadDefaultBitstream");
 					Assert.Contains("Are you sure you want to replace the default bitstream?", dialogs.Messages[0]);
 					Assert.Equal("Bitstream upload complete.", dialogs.Messages[1]);
@@ -132,7 +132,7 @@ namespace USBTransfer.Tests {
 			};
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Pick(file), transfer, Answer(DialogResult.No), Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Board.Write(main, USER_DATA, Enumerable.Repeat((byte)0, 0x20).ToArray());
 					Menu(main, "menuUploadFile");
 					Assert.Equal("File upload complete.", dialogs.Messages.Last());
@@ -153,7 +153,7 @@ namespace USBTransfer.Tests {
 			};
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(transfer, Pick(file), Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Board.Write(main, USER_DATA + 0x110, new byte[] { 1, 2, 3 });
 					Menu(main, "menuDownloadData");
 					Assert.Equal(new[] { "Data download complete." }, dialogs.Messages);
@@ -186,7 +186,7 @@ namespace USBTransfer.Tests {
 			};
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(terminal, Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Menu(main, "menuTerminalWindow");
 					Assert.Equal("05 1f 00 00 1f 00 01 ", sent);
 					Assert.Equal("01 ff ff 01 ", received);
@@ -209,7 +209,7 @@ namespace USBTransfer.Tests {
 			};
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(erase, Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Board.Write(main, 0xBFFFC, new byte[] { 0, 0, 0, 0 });
 					Menu(main, "menuEraseSectors");
 					Assert.Equal("30000", start);
@@ -231,7 +231,7 @@ namespace USBTransfer.Tests {
 			Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs()) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Menu(main, "menuEnglish");
 					Menu(main, "menuPortuguese");
 					Application.DoEvents();
@@ -248,7 +248,7 @@ namespace USBTransfer.Tests {
 		public void Job12_AboutBox() {
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Menu(main, "menuAbout");
 					Assert.StartsWith("\nPrototyping Board Manager\nv1.0 (beta) 2006", dialogs.Messages.Single());
 				}
@@ -266,7 +266,7 @@ namespace USBTransfer.Tests {
 			try {
 				Ui.Run(() => {
 					using (Dialogs dialogs = new Dialogs(Answer(DialogResult.Cancel), Answer(DialogResult.Cancel), pendingBytes, Answer(DialogResult.OK))) {
-						RppMainForm main = Ui.Main();
+						RppMainForm main = Ui.Start();
 						Environment.SetEnvironmentVariable("AID_DEVICES", "0");
 						Menu(main, "menuProperties");
 						Environment.SetEnvironmentVariable("AID_DEVICES", "2");

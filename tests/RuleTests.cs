@@ -29,7 +29,7 @@ namespace USBTransfer.Tests {
 			string file = Board.TempFile("invalid.pbs", System.Text.Encoding.ASCII.GetBytes(string.Join("\n", lines) + "\n"));
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Assert.False((bool)Call(main, "loadPBSpecs", file));
 					Assert.False(main.PBSpecsAreLoaded);
 					Assert.StartsWith("The following file is not a valid PBS file:", dialogs.Messages.Single());
@@ -41,7 +41,7 @@ namespace USBTransfer.Tests {
 		public void SectorArithmeticAtTheEdges() {
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.OK), Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Assert.Equal(31, main.noOfSectorWithAddress(0x1FFFFF));
 					Assert.Equal(8, main.noOfSectorWithAddress(0x8FFFF));
 					Assert.Equal(9, main.noOfSectorWithAddress(0x90000));
@@ -58,7 +58,7 @@ namespace USBTransfer.Tests {
 		[Fact]
 		public void UploadErasesEverySectorTheRangeTouches() {
 			Ui.Run(() => {
-				RppMainForm main = Ui.Main();
+				RppMainForm main = Ui.Start();
 				Board.Write(main, 0x9FF00, new byte[0x200]);
 				Board.Write(main, 0x9FFFE, new byte[] { 0xA1, 0xA2, 0xA3, 0xA4 });
 				byte[] flash = Board.Read(main, 0x9FF00, 0x200);
@@ -71,7 +71,7 @@ namespace USBTransfer.Tests {
 		public void SafeUploadKeepsTheRestOfTheTouchedSectors() {
 			byte[] pattern = Enumerable.Range(0, 0x20000).Select(i => (byte)(i % 251)).ToArray();
 			Ui.Run(() => {
-				RppMainForm main = Ui.Main();
+				RppMainForm main = Ui.Start();
 				Board.Write(main, 0xC0000, pattern);
 				Assert.True(main.connect());
 				Assert.True(main.SAFE_UPLOAD(new byte[] { 0, 0, 0, 0 }, 4, 0xCFFFE));
@@ -87,7 +87,7 @@ namespace USBTransfer.Tests {
 			byte[] request = { (byte)MSG.READ_OP, 0x1F, 0, 0, 0x1F, 0, 3 };
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Assert.True(main.connect());
 					Board.FT_Write(request, 7);
 					Task late = Task.Run(() => { Thread.Sleep(50); Board.FT_Write(request, 7); });
@@ -107,7 +107,7 @@ namespace USBTransfer.Tests {
 		public void EraseRefusedOffASectorStart() {
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.OK))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Assert.True(main.connect());
 					Assert.False(main.ERASE(0x90010));
 					main.disconnect();
@@ -122,7 +122,7 @@ namespace USBTransfer.Tests {
 			string wrongSize = Board.BitFile("short.bit", Board.Bitstream(212391, 1));
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Pick(noLeader), Answer(DialogResult.OK), Pick(wrongSize), Answer(DialogResult.OK), Answer(DialogResult.Cancel))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Assert.Null(Call(main, "selectBitstream", BitstreamVariant.USER));
 					Assert.Equal(2, dialogs.Messages.Count);
 					Assert.StartsWith("The selected file is not a valid bitstream file.", dialogs.Messages[0]);
@@ -137,7 +137,7 @@ namespace USBTransfer.Tests {
 			string oversized = Board.TempFile("oversized.bin", new byte[0x180001]);
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Pick(empty), Answer(DialogResult.OK), Pick(oversized), Answer(DialogResult.OK), Answer(DialogResult.Cancel))) {
-					RppMainForm main = Ui.Main();
+					RppMainForm main = Ui.Start();
 					Menu(main, "menuUploadFile");
 					Assert.Equal(2, dialogs.Messages.Count);
 					Assert.StartsWith("The size of the selected file is null.", dialogs.Messages[0]);
@@ -149,7 +149,7 @@ namespace USBTransfer.Tests {
 		[Fact]
 		public void TerminalParsesDelimitedHexAndAsciiAndRefusesLargeTokens() {
 			Ui.Run(() => {
-				TerminalForm terminal = (TerminalForm)Field(Ui.Main(), "terminalForm");
+				TerminalForm terminal = (TerminalForm)Field(Ui.Start(), "terminalForm");
 				Assert.Equal(new byte[] { 0x05, 0x1F, 0, 0xA, 0xFF, 1 }, (byte[])Call(terminal, "byteArrayFromString", "05,1f;;0 - a/ff:(1)", false));
 				Exception tooLarge = Assert.Throws<System.Reflection.TargetInvocationException>(() => Call(terminal, "byteArrayFromString", "05 100", false));
 				Assert.IsType<FormatException>(tooLarge.InnerException);
