@@ -76,8 +76,6 @@ namespace USBTransfer.Tests {
 			}
 		}
 
-		public string All => string.Join("\n--\n", Messages);
-
 		public static Action<Form> Answer(DialogResult result) {
 			return form => form.DialogResult = result;
 		}
