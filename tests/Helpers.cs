@@ -16,6 +16,10 @@ namespace USBTransfer.Tests {
 		static readonly List<RppMainForm> started = new List<RppMainForm>();
 
 		static Ui() {
+			// The program's file dialogs open in the current folder or the last file's. Mono's dialog can
+			// deadlock when it is answered while it still makes thumbnails of a folder's pictures, so the
+			// tests work in a folder of their own, which holds none.
+			Directory.SetCurrentDirectory(Board.Folder);
 			Thread thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); });
 			thread.IsBackground = true;
 			thread.SetApartmentState(ApartmentState.STA);
@@ -119,9 +123,10 @@ namespace USBTransfer.Tests {
 		[DllImport("AID.dll")] public static extern uint FT_Write(byte[] data, ulong size);
 
 		public static string Dir => AppDomain.CurrentDomain.BaseDirectory;
+		public static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pbm-tests")).FullName;
 
 		public static string TempFile(string name, byte[] content) {
-			string path = Path.Combine(Path.GetTempPath(), "pbm-tests-" + name);
+			string path = Path.Combine(Folder, name);
 			System.IO.File.WriteAllBytes(path, content);
 			return path;
 		}

@@ -145,7 +145,7 @@ namespace USBTransfer.Tests {
 
 		[Fact]
 		public void Job08_DownloadDataToFile() {
-			string file = Path.Combine(Path.GetTempPath(), "pbm-tests-download-" + Guid.NewGuid() + ".bin");
+			string file = Path.Combine(Board.Folder, "download-" + Guid.NewGuid() + ".bin");
 			Action<Form> transfer = form => {
 				((UploadDownloadForm)form).eaNUD.Value = 0x11F;
 				((UploadDownloadForm)form).saNUD.Value = 0x100;
@@ -222,7 +222,7 @@ namespace USBTransfer.Tests {
 
 		[Fact]
 		public void Job11_UserManualsOpenWithDesktopOpener() {
-			string bin = Path.Combine(Path.GetTempPath(), "pbm-tests-opener");
+			string bin = Path.Combine(Board.Folder, "opener");
 			string log = Path.Combine(bin, "opened");
 			Directory.CreateDirectory(bin);
 			File.Delete(log);
@@ -239,8 +239,8 @@ namespace USBTransfer.Tests {
 				}
 			});
 			for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 2); i++) Thread.Sleep(50);
-			string[] opened = File.ReadAllLines(log);
-			Assert.Equal(new[] { "PBM_user_manual_EN.pdf", "PBM_user_manual_PT.pdf" }, opened.Select(Path.GetFileName));
+			string[] opened = File.ReadAllLines(log); // the two openers run side by side, in either order
+			Assert.Equal(new[] { "PBM_user_manual_EN.pdf", "PBM_user_manual_PT.pdf" }, opened.Select(Path.GetFileName).OrderBy(name => name));
 			Assert.All(opened, path => Assert.True(File.Exists(path)));
 		}
 
