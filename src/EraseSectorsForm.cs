@@ -155,7 +155,7 @@ namespace USBTransfer {
 			this.sectorNumberNUD.Size = new System.Drawing.Size(56, 26);
 			this.sectorNumberNUD.TabIndex = 90;
 			this.sectorNumberNUD.Tag = "";
-			this.sectorNumberNUD.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+			this.sectorNumberNUD.TextAlign = System.Windows.Forms.HorizontalAlignment.Left;
 			this.sectorNumberNUD.ValueChanged += new System.EventHandler(this.sectorNumberNUD_ValueChanged);
 			//
 			// eaTB

@@ -150,7 +150,7 @@ namespace USBTransfer
 			this.absNumberNUD.Size = new System.Drawing.Size(44, 26);
 			this.absNumberNUD.TabIndex = 90;
 			this.absNumberNUD.Tag = "";
-			this.absNumberNUD.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+			this.absNumberNUD.TextAlign = System.Windows.Forms.HorizontalAlignment.Left;
 			this.absNumberNUD.ValueChanged += new System.EventHandler(this.absNumberNUD_ValueChanged);
 			// 
 			// eaTB

@@ -167,7 +167,7 @@ namespace USBTransfer {
 			this.saNUD.Size = new System.Drawing.Size(84, 26);
 			this.saNUD.TabIndex = 0;
 			this.saNUD.Tag = "";
-			this.saNUD.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+			this.saNUD.TextAlign = System.Windows.Forms.HorizontalAlignment.Left;
 			this.saNUD.ValueChanged += new System.EventHandler(this.saNUD_ValueChanged);
 			this.saNUD.Leave += new System.EventHandler(this.saNUD_ValueChanged);
 			//
@@ -188,7 +188,7 @@ namespace USBTransfer {
 			this.eaNUD.Size = new System.Drawing.Size(84, 26);
 			this.eaNUD.TabIndex = 1;
 			this.eaNUD.Tag = "";
-			this.eaNUD.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+			this.eaNUD.TextAlign = System.Windows.Forms.HorizontalAlignment.Left;
 			this.eaNUD.ValueChanged += new System.EventHandler(this.eaNUD_ValueChanged);
 			this.eaNUD.Leave += new System.EventHandler(this.eaNUD_ValueChanged);
 			//
