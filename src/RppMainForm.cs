@@ -174,6 +174,13 @@ namespace USBTransfer
 				{
 					components.Dispose();
 				}
+				// The dialogs made in the constructor.
+				uploadFileForm.Dispose();
+				downloadDataForm.Dispose();
+				uploadAlternativeBitstreamsForm.Dispose();
+				eraseSectorsForm.Dispose();
+				terminalForm.Dispose();
+				waitForm.Dispose();
 			}
 			base.Dispose( disposing );
 		}

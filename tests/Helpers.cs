@@ -38,12 +38,7 @@ namespace USBTransfer.Tests {
 			ManualResetEventSlim done = new ManualResetEventSlim();
 			work.Add(() => {
 				try { body(); } catch (Exception e) { error = e; }
-				// The program never disposes its dialogs; their finalizers would run after GDI+ is gone.
-				foreach (RppMainForm main in started) {
-					foreach (FieldInfo field in typeof(RppMainForm).GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance))
-						if (typeof(Form).IsAssignableFrom(field.FieldType)) ((Form)field.GetValue(main))?.Dispose();
-					main.Dispose();
-				}
+				foreach (RppMainForm main in started) main.Dispose();
 				started.Clear();
 				done.Set();
 			});
