@@ -23,7 +23,7 @@ namespace USBTransfer {
 		private System.ComponentModel.Container components = null;
 
 		/// <summary>
-		/// Modeless helper for the owner form; prepare must run before showing so the spinner range
+		/// Modal helper for the owner form; prepare must run before showing so the spinner range
 		/// matches the board's sector table.
 		/// </summary>
 		public EraseSectorsForm(RppMainForm ownerForm) {

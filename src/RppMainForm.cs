@@ -156,8 +156,9 @@ namespace USBTransfer
 			// Board unknown at startup.
 			PBSpecsAreLoaded = false;
 
-			// Loads the spec file for board id 1, since getPBId always returns 1.
-			loadPBSpecs(PBIdToPBSFilePath(getPBId()));
+			// Loads the spec file for board id 1, since getPBId always returns 1. Until that file is
+			// installed, the board stays unknown and connect offers to install it.
+			if (File.Exists(PBIdToPBSFilePath(getPBId()))) loadPBSpecs(PBIdToPBSFilePath(getPBId()));
 		}
 
 		
@@ -600,15 +601,19 @@ namespace USBTransfer
 		private string getPBSpecsFilename(uint prototyping_board_id) 
 		{
 			StreamReader rd=new StreamReader(PB_INDEX_FILE_PATH);
-			string str;
-			while ((str=rd.ReadLine())!=null) {
-				// The index file holds pairs of lines: a decimal board id, then a file name
-				// appended to the program directory.
-				if (uint.Parse(str)==prototyping_board_id) {
-					string s=PBM_DIRECTORY+rd.ReadLine(); 
-					return s;
+			try {
+				string str;
+				while ((str=rd.ReadLine())!=null) {
+					// The index file holds pairs of lines: a decimal board id, then a file name
+					// appended to the program directory.
+					if (uint.Parse(str)==prototyping_board_id) {
+						string s=PBM_DIRECTORY+rd.ReadLine(); 
+						return s;
+					}
+					rd.ReadLine();
 				}
-				rd.ReadLine();
+			} finally {
+				rd.Close();
 			}
 
 			// If it gets here, the requested prototyping board has not been installed (no specs file found for it).
@@ -631,80 +636,83 @@ namespace USBTransfer
 			PBSpecsAreLoaded=false; // Don't display the PB specs, so the load can be tested.
 
 			StreamReader rd=new StreamReader(pb_specs_filename);
-			string str;
-			while ((str=rd.ReadLine())!=null) {
-				// Each key line is followed by its value on the next line. Values of keys ending
-				// in STARTING_ADDRESS(ES) are hex, and the others are decimal.
-				if (str.CompareTo("PROTOTYPING_BOARD_ID")==0) {
-					PB_id=uint.Parse(rd.ReadLine());
-					item[13]=true;
-				}
-				if (str.CompareTo("PROTOTYPING_BOARD_NAME")==0) {
-					PB_name=rd.ReadLine();
-					item[0]=true;
-				}
-				if (str.CompareTo("FPGA_DESCRIPTION")==0) {
-					PB_FPGA=rd.ReadLine();
-					item[1]=true;
-				}
-				if (str.CompareTo("FLASH_SIZE")==0) {
-					PB_flashSize=uint.Parse(rd.ReadLine());
-					item[2]=true;
-				}
-				if (str.CompareTo("MAX_ERASE_TIME")==0) {
-					PB_maxEraseTime=uint.Parse(rd.ReadLine());
-					item[3]=true;
-				}
-				if (str.CompareTo("BITSTREAM_SIZE")==0) {
-					PB_bitstreamSize=uint.Parse(rd.ReadLine());
-					item[4]=true;
-				}
-				if (str.CompareTo("DEFAULT_BITSTREAM_STARTING_ADDRESS")==0) {
-					PB_defaultBitstreamSA=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
-					item[5]=true;
-				}
-				if (str.CompareTo("USER_BITSTREAM_STARTING_ADDRESS")==0) {
-					PB_userBitstreamSA=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
-					item[6]=true;
-				}
-				if (str.CompareTo("USER_DATA_STARTING_ADDRESS")==0) {
-					PB_userDataSA=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
-					item[7]=true;
-				}
-				if (str.CompareTo("MAX_NUMBER_OF_ALTERNATIVE_BITSTREAMS")==0) {
-					PB_maxNoOfAltBitstreams=uint.Parse(rd.ReadLine());
-					PB_altBitstreamsSAs=new uint[PB_maxNoOfAltBitstreams];
-					item[8]=true;
-				}
-				// The address list is only accepted after MAX_NUMBER_OF_ALTERNATIVE_BITSTREAMS,
-				// which sizes the array. It then takes exactly that many following lines.
-				if (str.CompareTo("ALTERNATIVE_BITSTREAMS_STARTING_ADDRESSES")==0 && item[8]) {
-					for (int i=0;i<PB_altBitstreamsSAs.Length;i++) {
-						PB_altBitstreamsSAs[i]=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
+			try {
+				string str;
+				while ((str=rd.ReadLine())!=null) {
+					// Each key line is followed by its value on the next line. Values of keys ending
+					// in STARTING_ADDRESS(ES) are hex, and the others are decimal.
+					if (str.CompareTo("PROTOTYPING_BOARD_ID")==0) {
+						PB_id=uint.Parse(rd.ReadLine());
+						item[13]=true;
 					}
-					item[9]=true;
-				}
-				if (str.CompareTo("NUMBER_OF_SECTORS")==0) {
-					PB_sectorsSAs=new uint[uint.Parse(rd.ReadLine())];
-					item[10]=true;
-				}
-				// Same ordering rule: NUMBER_OF_SECTORS must come first.
-				// USER_DATA_STARTING_ADDRESS must also come earlier, because item[11] is only set
-				// when some sector starts exactly at it.
-				if (str.CompareTo("SECTORS_STARTING_ADDRESSES")==0 && item[10]) {
-					for (int i=0;i<PB_sectorsSAs.Length;i++) {
-						PB_sectorsSAs[i]=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
-						if (PB_sectorsSAs[i]==PB_userDataSA) {
-							// Index of the sector where the user data area begins.
-							PB_userFirstSector=(uint)i;
-							item[11]=true; 
+					if (str.CompareTo("PROTOTYPING_BOARD_NAME")==0) {
+						PB_name=rd.ReadLine();
+						item[0]=true;
+					}
+					if (str.CompareTo("FPGA_DESCRIPTION")==0) {
+						PB_FPGA=rd.ReadLine();
+						item[1]=true;
+					}
+					if (str.CompareTo("FLASH_SIZE")==0) {
+						PB_flashSize=uint.Parse(rd.ReadLine());
+						item[2]=true;
+					}
+					if (str.CompareTo("MAX_ERASE_TIME")==0) {
+						PB_maxEraseTime=uint.Parse(rd.ReadLine());
+						item[3]=true;
+					}
+					if (str.CompareTo("BITSTREAM_SIZE")==0) {
+						PB_bitstreamSize=uint.Parse(rd.ReadLine());
+						item[4]=true;
+					}
+					if (str.CompareTo("DEFAULT_BITSTREAM_STARTING_ADDRESS")==0) {
+						PB_defaultBitstreamSA=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
+						item[5]=true;
+					}
+					if (str.CompareTo("USER_BITSTREAM_STARTING_ADDRESS")==0) {
+						PB_userBitstreamSA=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
+						item[6]=true;
+					}
+					if (str.CompareTo("USER_DATA_STARTING_ADDRESS")==0) {
+						PB_userDataSA=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
+						item[7]=true;
+					}
+					if (str.CompareTo("MAX_NUMBER_OF_ALTERNATIVE_BITSTREAMS")==0) {
+						PB_maxNoOfAltBitstreams=uint.Parse(rd.ReadLine());
+						PB_altBitstreamsSAs=new uint[PB_maxNoOfAltBitstreams];
+						item[8]=true;
+					}
+					// The address list is only accepted after MAX_NUMBER_OF_ALTERNATIVE_BITSTREAMS,
+					// which sizes the array. It then takes exactly that many following lines.
+					if (str.CompareTo("ALTERNATIVE_BITSTREAMS_STARTING_ADDRESSES")==0 && item[8]) {
+						for (int i=0;i<PB_altBitstreamsSAs.Length;i++) {
+							PB_altBitstreamsSAs[i]=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
 						}
+						item[9]=true;
 					}
-					item[12]=true;
+					if (str.CompareTo("NUMBER_OF_SECTORS")==0) {
+						PB_sectorsSAs=new uint[uint.Parse(rd.ReadLine())];
+						item[10]=true;
+					}
+					// Same ordering rule: NUMBER_OF_SECTORS must come first.
+					// USER_DATA_STARTING_ADDRESS must also come earlier, because item[11] is only set
+					// when some sector starts exactly at it.
+					if (str.CompareTo("SECTORS_STARTING_ADDRESSES")==0 && item[10]) {
+						for (int i=0;i<PB_sectorsSAs.Length;i++) {
+							PB_sectorsSAs[i]=uint.Parse(rd.ReadLine(),System.Globalization.NumberStyles.HexNumber);
+							if (PB_sectorsSAs[i]==PB_userDataSA) {
+								// Index of the sector where the user data area begins.
+								PB_userFirstSector=(uint)i;
+								item[11]=true; 
+							}
+						}
+						item[12]=true;
+					}
 				}
+			} finally {
+				rd.Close();
+				rd.Dispose();
 			}
-			rd.Close();
-			rd.Dispose();
 			for (int i = 0; i < item.Length; i++)
 				if (!item[i]) {
 					MessageBox.Show("The following file is not a valid PBS file: \n\n"+ pb_specs_filename,"Error");
@@ -725,8 +733,8 @@ namespace USBTransfer
 
 				if (res==1)
 				{ // OK: a board was detected.
-					// Load the specs table into memory.
-					loadPBSpecs(PBIdToPBSFilePath(getPBId()));
+					// Load the specs table into memory, once the board is installed.
+					if (File.Exists(PBIdToPBSFilePath(getPBId()))) loadPBSpecs(PBIdToPBSFilePath(getPBId()));
 
 					// Check for synchronization.
 					return confirmSynchro();
@@ -814,17 +822,20 @@ namespace USBTransfer
 			// Check for a PBS file.
 			if (!File.Exists(pbs_filename)) {
 				if (MessageBox.Show("The connected prototyping board has not been installed yet.\n\nDo you wish to install it now?","New board",MessageBoxButtons.OKCancel)!=DialogResult.OK) {
+					FT_Close();
 					return false;
 				}
 				else {
-					if (!installPbsFile()) return false;
+					if (!installPbsFile()) { FT_Close(); return false; }
 					if (!loadPBSpecs(pbs_filename)) {
+						FT_Close();
 						MessageBox.Show("You'll need to reinstall the PBS file via the "+menuBoard.Text+" menu in order to use this board.","Information");
 						return false;
 					}
 				}		
 			} else {
 				if (!loadPBSpecs(pbs_filename)) {
+					FT_Close();
 					MessageBox.Show("You'll need to reinstall the PBS file via the "+menuBoard.Text+" menu in order to use this board.","Information");
 					return false;
 				}
@@ -1108,6 +1119,7 @@ namespace USBTransfer
 					while (!fileSelectionOk) {
 						openFileDialog1.InitialDirectory=System.IO.Directory.GetCurrentDirectory();
 						if (openFileDialog1.ShowDialog() != DialogResult.OK) {
+							disconnect();
 							return;
 						}
 						fileToUpload=openFileDialog1.OpenFile();
@@ -1122,7 +1134,7 @@ namespace USBTransfer
 					}
 					// Ranges are offsets inside the user data area. The start offset can go up to
 					// the last position where the whole file still fits.
-					uploadFileForm.setNUDsConstraints(0,(uint)(PB_flashSize-PB_userDataSA-fileToUpload.Length-1),(uint)(fileToUpload.Length-1),(PB_flashSize-PB_userDataSA-1));
+					uploadFileForm.setNUDsConstraints(0,(uint)(PB_flashSize-PB_userDataSA-fileToUpload.Length),(uint)(fileToUpload.Length-1),(PB_flashSize-PB_userDataSA-1));
 					uploadFileForm.ShowDialog();
 					fileToUpload.Close();
 					fileToUpload.Dispose();
@@ -1611,7 +1623,7 @@ namespace USBTransfer
 					for (int i=0;i<50;i++)
 						{
 						// Cycles over sectors 8 to 17, five times each.
-						if (false==ERASE_SECTOR(i%10+8)) return;
+						if (false==ERASE_SECTOR(i%10+8)) { disconnect(); return; }
 						}
 					MessageBox.Show("apagar 50 sectores de 64kB","Stop");
 					disconnect();
@@ -1623,7 +1635,7 @@ namespace USBTransfer
 					MessageBox.Show("escrever 50 sectores de 64kB","Start");
 					for (int i=0;i<50;i++)
 						{
-						if (false==UPLOAD(b,b.Length,PB_sectorsSAs[(i%10)+8],false)) return;
+						if (false==UPLOAD(b,b.Length,PB_sectorsSAs[(i%10)+8],false)) { disconnect(); return; }
 						}
 					MessageBox.Show("escrever 50 sectores de 64kB","Stop");
 					disconnect();
@@ -1635,7 +1647,7 @@ namespace USBTransfer
 					MessageBox.Show("upload 20 bitstream (207kB, 4sectores)","Start");
 					for (int i=0;i<20;i++)
 						{
-						if (false==UPLOAD(b2,b2.Length,PB_userBitstreamSA,true)) return;
+						if (false==UPLOAD(b2,b2.Length,PB_userBitstreamSA,true)) { disconnect(); return; }
 						}
 					MessageBox.Show("upload 20 bitstream (207kB, 4sectores)","Stop");
 					disconnect();

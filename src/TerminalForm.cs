@@ -409,9 +409,9 @@ namespace USBTransfer
 				else					// hex mode
 				{
 					char[] delimiters = new char[] {' ', ',', ';', '-', '/', '.', ':', '\\', '|', '_', '(', ')'};
-					// The count limit equals the string length, which never caps the split, so
-					// every token is produced.
-					string[] textualByteValues = sourceString.Split(delimiters, sourceString.Length);
+					// The count limit is one more than the string length, which never caps the split,
+					// so every token is produced.
+					string[] textualByteValues = sourceString.Split(delimiters, sourceString.Length + 1);
 					byte[] tmp2 = new byte[textualByteValues.Length];
 					int  n= 0;
 

@@ -252,9 +252,12 @@ namespace USBTransfer {
 					if(owner.saveFileDialog1.ShowDialog() == DialogResult.OK) {
 
 						System.IO.Stream destStream = owner.saveFileDialog1.OpenFile();
-						destStream.Write(buffer, 0, buffer.Length);
-						destStream.Close();
-						destStream.Dispose();
+						try {
+							destStream.Write(buffer, 0, buffer.Length);
+						} finally {
+							destStream.Close();
+							destStream.Dispose();
+						}
 
 						MessageBox.Show("Data download complete.", "Information");
 					}

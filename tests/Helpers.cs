@@ -9,6 +9,9 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 
+// The tests move the program's own files aside at times, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace USBTransfer.Tests {
 	/// <summary>Runs every test body on one STA thread, as the program's own UI thread.</summary>
 	static class Ui {

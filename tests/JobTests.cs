@@ -27,6 +27,22 @@ namespace USBTransfer.Tests {
 					Assert.Empty(dialogs.Messages);
 				}
 			});
+			// Before board 1 is installed, the program starts with the board unknown and offers to
+			// install it when it is first used.
+			string installed = Path.Combine(Board.Dir, "PBS_files", "Board1.pbs");
+			Ui.Run(() => {
+				File.Move(installed, installed + ".aside");
+				try {
+					using (Dialogs dialogs = new Dialogs(Answer(DialogResult.Cancel))) {
+						RppMainForm main = Ui.Start();
+						Assert.False(main.PBSpecsAreLoaded);
+						Menu(main, "menuProperties");
+						Assert.StartsWith("The connected prototyping board has not been installed yet.", dialogs.Messages.Single());
+					}
+				} finally {
+					File.Move(installed + ".aside", installed);
+				}
+			});
 		}
 
 		[Fact]
@@ -205,7 +221,7 @@ namespace USBTransfer.Tests {
 				start = ((TextBox)Field(form, "saTB")).Text;
 				end = ((TextBox)Field(form, "eaTB")).Text;
 				Click(form, "eraseB");
-				form.Close();
+				Click(form, "finishB");
 			};
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(erase, Answer(DialogResult.OK))) {
