@@ -1479,8 +1479,8 @@ namespace USBTransfer
 		private bool receivePostConfirmation() {
 			byte[] confirm={0};
 			if (!RECEIVE_BYTES(confirm,0,1)) return false;
-			// Only a final byte of value 1 counts as completion.
-			if (1==confirm[0]) return true;
+			// Only a final MSG.OK byte counts as completion.
+			if ((byte)MSG.OK==confirm[0]) return true;
 			MessageBox.Show("Communication Protocol Violation Error:\n\nNo final confirmation received from the prototyping board.","Error");
 			return false;
 		}

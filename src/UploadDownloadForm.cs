@@ -247,7 +247,7 @@ namespace USBTransfer {
 				// adding its start.
 				if(owner.READ((uint)saNUD.Value + owner.PB_userDataSA, (uint)eaNUD.Value + owner.PB_userDataSA, buffer)) {
 
-					owner.saveFileDialog1.Filter = "All files (*.*)|*.*";
+					owner.saveFileDialog1.Filter = RppMainForm.ALL_FILES_FILTER;
 					owner.saveFileDialog1.Title = "Save as...";
 					if(owner.saveFileDialog1.ShowDialog() == DialogResult.OK) {
 
