@@ -607,8 +607,7 @@ namespace USBTransfer
 					// The index file holds pairs of lines: a decimal board id, then a file name
 					// appended to the program directory.
 					if (uint.Parse(str)==prototyping_board_id) {
-						string s=PBM_DIRECTORY+rd.ReadLine(); 
-						return s;
+						return PBM_DIRECTORY+rd.ReadLine();
 					}
 					rd.ReadLine();
 				}
@@ -772,7 +771,6 @@ namespace USBTransfer
 				uint nm;
 	
 				// Checks the exist of the conform device.
-				nm=0;
 				nm = FT_ListDevices();
 				// Exactly one attached device is required. Both zero and several devices ask the
 				// user to retry.

@@ -235,10 +235,10 @@ namespace USBTransfer
 
 			// Addresses are shown relative to the user data start, in hex without prefix; the "0x"
 			// labels supply it.
-			saTB.Text = Convert.ToString((long) (owner.PB_altBitstreamsSAs[owner.alternativeBitstreamNumber] - owner.PB_userDataSA), 16);
+			saTB.Text = Convert.ToString(owner.PB_altBitstreamsSAs[owner.alternativeBitstreamNumber] - owner.PB_userDataSA, 16);
 			// The end is the last byte of a bitstream placed at the slot start, rounded up to the
 			// end of the sector holding it.
-			eaTB.Text = Convert.ToString((long) owner.endingAddress(owner.noOfSectorWithAddress(owner.PB_altBitstreamsSAs[owner.alternativeBitstreamNumber] - owner.PB_userDataSA + owner.PB_bitstreamSize - 1)), 16);
+			eaTB.Text = Convert.ToString(owner.endingAddress(owner.noOfSectorWithAddress(owner.PB_altBitstreamsSAs[owner.alternativeBitstreamNumber] - owner.PB_userDataSA + owner.PB_bitstreamSize - 1)), 16);
 			return true;
 		}
 		

@@ -227,7 +227,7 @@ namespace USBTransfer {
 			if(transferVariant == TransferVariant.UPLOAD) {
 				// In upload mode the range is fixed by the file size; e.g. start 0x100 with a
 				// 0x40-byte file gives end 0x13F.
-				eaNUD.Value = saNUD.Value + (decimal)owner.fileToUpload.Length - 1;
+				eaNUD.Value = saNUD.Value + owner.fileToUpload.Length - 1;
 			}
 
 			// Download keeps start no greater than end by dragging end up.
