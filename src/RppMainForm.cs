@@ -1301,25 +1301,25 @@ namespace USBTransfer
 			// SAFE_UPLOAD widens the write to whole sectors, because UPLOAD erases whole sectors.
 			// Bytes of those sectors outside the requested range are read back first and written
 			// again.
-			uint backupSectorStartingAddresses=startingAddress(noOfSectorWithAddress(realSA));
-			uint backupSectorEndingAddresses=endingAddress(noOfSectorWithAddress(ea));
+			uint backupSectorStartingAddress=startingAddress(noOfSectorWithAddress(realSA));
+			uint backupSectorEndingAddress=endingAddress(noOfSectorWithAddress(ea));
 
 			// Byte counts kept around the new data. For example, with sectors 0x10000-0x1FFFF,
 			// realSA=0x10100 and ea=0x101FF give beforeCount=0x100 and afterCount=0xFE00, and
 			// writeblock is 0x10000 bytes.
-			int beforeCount=(int)(realSA-backupSectorStartingAddresses);
-			int afterCount=(int)(backupSectorEndingAddresses-ea);
+			int beforeCount=(int)(realSA-backupSectorStartingAddress);
+			int afterCount=(int)(backupSectorEndingAddress-ea);
 			byte[] before=new byte[beforeCount]; 
 			byte[] after=new byte[afterCount]; 
-			byte[] writeblock=new byte[backupSectorEndingAddresses-backupSectorStartingAddresses+1];
+			byte[] writeblock=new byte[backupSectorEndingAddress-backupSectorStartingAddress+1];
 
 			// The read is skipped when the range starts on a sector boundary, so an empty before
 			// block never triggers a READ.
-			if (backupSectorStartingAddresses!=realSA) {
-				if (!READ(backupSectorStartingAddresses,realSA-1,before)) return false;
+			if (backupSectorStartingAddress!=realSA) {
+				if (!READ(backupSectorStartingAddress,realSA-1,before)) return false;
 			}
-			if (backupSectorEndingAddresses!=ea) {
-				if (!READ(ea+1,backupSectorEndingAddresses,after)) return false;
+			if (backupSectorEndingAddress!=ea) {
+				if (!READ(ea+1,backupSectorEndingAddress,after)) return false;
 			}
 
 			// Compose part to overwrite.
@@ -1328,7 +1328,7 @@ namespace USBTransfer
 			for (int i=0;i<afterCount;i++) writeblock[beforeCount+count+i]=after[i];
 
 			// Write in flash restoring the sector's contents including updated values.
-			return UPLOAD(writeblock,writeblock.Length,backupSectorStartingAddresses,false);
+			return UPLOAD(writeblock,writeblock.Length,backupSectorStartingAddress,false);
 		}
 
 		#endregion
