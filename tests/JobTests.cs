@@ -7,12 +7,12 @@ using Xunit;
 using static USBTransfer.Tests.Dialogs;
 
 namespace USBTransfer.Tests {
-	/// <summary>One test for each job in shared/JOBS.md, started where the user starts it.</summary>
+	/// <summary>One test for each of the user's jobs, started where the user starts it.</summary>
 	public class JobTests {
 		const uint USER_DATA = 0x80000;
 
 		[Fact]
-		public void Job01_StartLoadsBoardOneWithoutMessage() {
+		public void StartLoadsBoardOneWithoutMessage() {
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs()) {
 					RppMainForm main = Ui.Start();
@@ -46,7 +46,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job02_PropertiesShowsSpecsAndSectorTable() {
+		public void PropertiesShowsSpecsAndSectorTable() {
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.Yes), Answer(DialogResult.OK))) {
 					RppMainForm main = Ui.Start();
@@ -63,7 +63,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job03_NewBoardRefusesInstalledCopyThenInstalls() {
+		public void NewBoardRefusesInstalledCopyThenInstalls() {
 			string installed = Path.Combine(Board.Dir, "PBS_files", "Board1.pbs");
 			string target = Path.Combine(Board.Dir, "PBS_files", "Board2.pbs");
 			string[] lines = File.ReadAllLines(installed);
@@ -87,7 +87,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job04_UserBitstreamFromBlueLabel() {
+		public void UserBitstreamFromBlueLabel() {
 			byte[] bitstream = Board.Bitstream(212392, 4);
 			string file = Board.BitFile("user.bit", bitstream);
 			Ui.Run(() => {
@@ -101,7 +101,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job05_AlternativeBitstreamInSlotTwo() {
+		public void AlternativeBitstreamInSlotTwo() {
 			byte[] bitstream = Board.Bitstream(212392, 5);
 			string file = Board.BitFile("alternative.bit", bitstream);
 			string start = null, end = null;
@@ -125,7 +125,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job06_DefaultBitstreamAfterConfirmation() {
+		public void DefaultBitstreamAfterConfirmation() {
 			byte[] bitstream = Board.Bitstream(212392, 6);
 			string file = Board.BitFile("default.bit", bitstream);
 			Ui.Run(() => {
@@ -140,7 +140,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job07_UploadFileAtHexOffset() {
+		public void UploadFileAtHexOffset() {
 			string file = Board.TempFile("three.bin", new byte[] { 0x12, 0x34, 0x56 });
 			Action<Form> transfer = form => {
 				((UploadDownloadForm)form).saNUD.Value = 0x10;
@@ -160,7 +160,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job08_DownloadDataToFile() {
+		public void DownloadDataToFile() {
 			string file = Path.Combine(Board.Folder, "download-" + Guid.NewGuid() + ".bin");
 			Action<Form> transfer = form => {
 				((UploadDownloadForm)form).eaNUD.Value = 0x11F;
@@ -182,7 +182,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job09_TerminalSendsShowsAnswerSwitchesClearsAndRefuses() {
+		public void TerminalSendsShowsAnswerSwitchesClearsAndRefuses() {
 			string sent = null, received = null, ascii = null, cleared = null;
 			Action<Form> terminal = form => {
 				TextBox toSend = (TextBox)Field(form, "toSendTB"), sentTB = (TextBox)Field(form, "sentTB"), receivedTB = (TextBox)Field(form, "receivedTB");
@@ -214,7 +214,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job10_EraseUserSector() {
+		public void EraseUserSector() {
 			string start = null, end = null;
 			Action<Form> erase = form => {
 				((EraseSectorsForm)form).sectorNumberNUD.Value = 3;
@@ -237,7 +237,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job11_UserManualsOpenWithDesktopOpener() {
+		public void UserManualsOpenWithDesktopOpener() {
 			string bin = Path.Combine(Board.Folder, "opener");
 			string log = Path.Combine(bin, "opened");
 			Directory.CreateDirectory(bin);
@@ -261,7 +261,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job12_AboutBox() {
+		public void AboutBox() {
 			Ui.Run(() => {
 				using (Dialogs dialogs = new Dialogs(Answer(DialogResult.OK))) {
 					RppMainForm main = Ui.Start();
@@ -272,7 +272,7 @@ namespace USBTransfer.Tests {
 		}
 
 		[Fact]
-		public void Job13_ConnectionChecks() {
+		public void ConnectionChecks() {
 			Action<Form> pendingBytes = form => {
 				Environment.SetEnvironmentVariable("AID_DEVICES", null);
 				Board.FT_Open();
